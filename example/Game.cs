@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using TMPro;
 using UnityEngine;
@@ -72,6 +73,7 @@ public static class Game
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return;
         var button = Scenes.buttons.FirstOrDefault(b => b.name == words[0] && (b.panel == null || b.panel.activeInHierarchy));
+        MethodInfo method = button.script?.GetType().GetMethod(button.name);
         if (words[0] == "wait" && words.Length == 2) Run(float.Parse(words[1], CultureInfo.InvariantCulture));
         else if (words[0] == "window" && words.Length == 3)
         {
@@ -84,10 +86,9 @@ public static class Game
         {
             foreach (char key in words[0]) Press(keys[key]);
         }
-        else if (button.script != null && button.script.GetType().GetMethod(button.name).GetParameters().Length == words.Length - 1)
+        else if (method != null && method.GetParameters().Length == words.Length - 1)
         {
-            object[] number = words.Skip(1).Select(word => (object)int.Parse(word)).ToArray();
-            button.script.GetType().GetMethod(button.name).Invoke(button.script, number);
+            method.Invoke(button.script, words.Skip(1).Select(word => (object)int.Parse(word)).ToArray());
             Run(2 * FrameLength);
         }
         else Console.WriteLine("not on screen: " + line);
@@ -116,23 +117,23 @@ public static class Game
     /// </summary>
     public static List<(int, int)> Hole()
     {
-        HashSet<(int, int)> tiles = Object.FindFirstObjectByType<GridGenerator>().gridParent
-            .Where(t => t.CompareTag("Wall")).Select(t => CellOf(t.localPosition, 0)).ToHashSet();
+        HashSet<(int, int)> tiles = WallCells(t => t.CompareTag("Wall")).ToHashSet();
         return (from row in Enumerable.Range(0, GridSize)
                 from column in Enumerable.Range(0, GridSize)
                 where !tiles.Contains((column, row))
                 select (column, row)).ToList();
     }
 
-    public static List<(int, int)> FoodCell() =>
-        Object.FindFirstObjectByType<GridGenerator>().gridParent
-            .Where(t => t.GetComponent<Food>() != null).Select(t => CellOf(t.localPosition, 0)).ToList();
+    public static List<(int, int)> FoodCell() => WallCells(t => t.GetComponent<Food>() != null).ToList();
 
     /// <summary>
     /// The worm's cells, head first, in the wall's cells as it stands when it has arrived.
     /// </summary>
     public static List<(int, int)> Worm() =>
         Object.FindFirstObjectByType<Player>().wormSegments.Select(s => CellOf(s.transform.position, StartColumn)).ToList();
+
+    private static IEnumerable<(int, int)> WallCells(Func<Transform, bool> which) =>
+        Object.FindFirstObjectByType<GridGenerator>().gridParent.Where(which).Select(t => CellOf(t.localPosition, 0));
 
     private static (int, int) CellOf(Vector3 position, int column0) =>
         ((int)Math.Round(position.x / Scenes.Cell) + column0, (int)Math.Round(position.y / Scenes.Cell));

@@ -33,7 +33,7 @@ public static class Scenes
 
     private static void MainMenuScene()
     {
-        Camera();
+        BeginScene();
         GameObject music = Make("Music");
         music.AddComponent<AudioSource>().clip = new AudioClip("Music");
         music.AddComponent<AudioManager>();
@@ -49,7 +49,7 @@ public static class Scenes
     /// </summary>
     private static void TutorialScene()
     {
-        Camera();
+        BeginScene();
         MainMenu menu = Make("Menu").AddComponent<MainMenu>();
         menu.slides = new[] { Panel("Slide1", true), Panel("Slide2", true), Panel("Slide3", true) };
         Buttons(menu, null, "NextSlide", "GoToStage");
@@ -57,7 +57,7 @@ public static class Scenes
 
     private static void StageScene()
     {
-        Transform camera = Camera();
+        Transform camera = BeginScene();
 
         // Prefabs are kept under an inactive object, so only their copies take part in play.
         Transform prefabs = Make("Prefabs").transform;
@@ -123,7 +123,7 @@ public static class Scenes
     /// <summary>
     /// Every scene starts with its camera; the last scene's buttons and panels are gone.
     /// </summary>
-    private static Transform Camera()
+    private static Transform BeginScene()
     {
         buttons.Clear();
         panels.Clear();
