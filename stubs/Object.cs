@@ -64,7 +64,7 @@ namespace UnityEngine
         /// </summary>
         public static T[] FindObjectsByType<T>() where T : Object =>
             Engine.objects.Where(o => !o.destroyed && o.activeInHierarchy)
-                .SelectMany(o => o.components).OfType<T>().Where(c => !c.destroyed).ToArray();
+                .SelectMany(o => o.components).OfType<T>().ToArray();
 
         public static T FindFirstObjectByType<T>() where T : Object => FindObjectsByType<T>().FirstOrDefault();
     }
