@@ -14,6 +14,7 @@ public class LevelManager : MonoBehaviour
     private Vector3 cutoutSpawn;
     public UIManager uiManager;
     public bool fallenIntoWater = false;
+    private Coroutine cutoutLoop;
 
     private void Start()
     {
@@ -22,9 +23,14 @@ public class LevelManager : MonoBehaviour
         cutoutSpawn = gridGenerator.gridParent.position;
         StartCutoutGeneration();
     }
+    /// <summary>
+    /// A new game ends the loop of the last one, if it still runs, and clears its fall guard.
+    /// </summary>
     public void StartCutoutGeneration()
     {
-        StartCoroutine(CutoutLoop());
+        if (cutoutLoop != null) StopCoroutine(cutoutLoop);
+        fallenIntoWater = false;
+        cutoutLoop = StartCoroutine(CutoutLoop());
     }
 
     /// <summary>

@@ -172,6 +172,8 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) =>
             Engine.coroutines.Where(c => c.routine == routine).ToList().ForEach(c => c.done = true);
 
+        public void StopCoroutine(Coroutine routine) => routine.done = true;
+
         /// <summary>
         /// Calls a message such as Start by name, private or not, as the engine does.
         /// </summary>

@@ -184,6 +184,18 @@ public class GameTests
         Assert.Equal("Length: 2  Lives: 3", Texts);
         Assert.False(Visible("GameOver"));
         Assert.Equal(10, Wall.position.z);
+
+        // Game over again while the wall waits to slide: PlayAgain ends that wall's loop.
+        Game.Command("s");
+        Game.Run(12);
+        Game.Command("s");
+        Game.Run(11.4f);
+        Game.Command("s");
+        Game.Command("PlayAgain");
+        Game.Run(2.5f);
+        Assert.Equal(10, Wall.position.z);
+        Game.Command("s");
+        Assert.Equal("Length: 2  Lives: 2", Texts);
     }
 
     [Fact]
