@@ -18,6 +18,7 @@ public class Player : MonoBehaviour
     private enum Directions { UP, DOWN, LEFT, RIGHT }
     public List<GameObject> wormSegments = new List<GameObject>();
     private Queue<Directions> movementQueue = new Queue<Directions>();
+    private Coroutine moveRoutine;
 
     public bool gotTheBurger = false;
 
@@ -129,7 +130,7 @@ public class Player : MonoBehaviour
     {
         movementQueue.Clear();
         isMoving = false;
-        StopCoroutine(MoveWormBody());
+        if (moveRoutine != null) StopCoroutine(moveRoutine);
 
         wormSegments.Clear();
         wormSegments.Add(head);
@@ -184,7 +185,7 @@ public class Player : MonoBehaviour
         // begins on the grid.
         if (isMoving)
         {
-            StopCoroutine(MoveWormBody());
+            StopCoroutine(moveRoutine);
 
             for (int i = 0; i < wormSegments.Count; i++)
             {
@@ -235,8 +236,8 @@ public class Player : MonoBehaviour
         if (!blocked || !blocked)
         {
             wormSegments[0].GetComponent<Head>().nextPos = newNextPos;
-            StopCoroutine(MoveWormBody());
-            StartCoroutine(MoveWormBody());
+            if (moveRoutine != null) StopCoroutine(moveRoutine);
+            moveRoutine = StartCoroutine(MoveWormBody());
         }
     }
 

@@ -166,12 +166,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        /// <summary>
-        /// Stops only the coroutine started with this same enumerator.
-        /// </summary>
-        public void StopCoroutine(IEnumerator routine) =>
-            Engine.coroutines.Where(c => c.routine == routine).ToList().ForEach(c => c.done = true);
-
         public void StopCoroutine(Coroutine routine) => routine.done = true;
 
         /// <summary>
@@ -207,7 +201,6 @@ namespace UnityEngine
     public class Coroutine
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
         internal readonly int born = Engine.frame;
         internal bool done;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -216,7 +209,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.routine = routine;
             stack.Push(routine);
         }
 
