@@ -367,6 +367,7 @@ public class Player : MonoBehaviour
         uiManager.gameOverLayover.SetActive(false);
         bodyLength = 2;
         lives = 3;
+        gotTheBurger = false;
         uiManager.UpdateUI();
         isMoving = false;
         levelManager.StartCutoutGeneration();

@@ -172,8 +172,9 @@ public class GameTests
         Game.Run(12);
         Game.Command("s");
         Assert.Equal("Length: 2  Lives: 1", Texts);
+        // The last fall leaves the body under the burger, which it eats as the wall drops.
         Game.Run(11.4f);
-        Game.Command("s");
+        Game.Command("ddds");
         Assert.True(Visible("GameOver"));
         Game.Run(15);
         Vector3 stopped = Wall.position;
@@ -188,6 +189,8 @@ public class GameTests
         // Game over again while the wall waits to slide: PlayAgain ends that wall's loop.
         Game.Command("s");
         Game.Run(12);
+        // The burger eaten in the game lost grows no worm in the new one.
+        Assert.Equal("Length: 2  Lives: 2", Texts);
         Game.Command("s");
         Game.Run(11.4f);
         Game.Command("s");
