@@ -233,7 +233,7 @@ public class Player : MonoBehaviour
                 break;
         }
 
-        if (!blocked || !blocked)
+        if (!blocked)
         {
             wormSegments[0].GetComponent<Head>().nextPos = newNextPos;
             if (moveRoutine != null) StopCoroutine(moveRoutine);
@@ -309,10 +309,10 @@ public class Player : MonoBehaviour
         // Walks from the tail forward so each part copies the position of the one before it.
         for (int i = wormSegments.Count - 1; i > 0; i--)
         {
-            BodyPart yourPart = wormSegments[i].GetComponent<BodyPart>();
-            if (yourPart != null)
+            BodyPart bodyPart = wormSegments[i].GetComponent<BodyPart>();
+            if (bodyPart != null)
             {
-                yourPart.nextPos = wormSegments[i - 1].transform.localPosition;
+                bodyPart.nextPos = wormSegments[i - 1].transform.localPosition;
             }
         }
     }
