@@ -29,8 +29,8 @@ public static class Game
     public const float FrameLength = 1 / 60f;
 
     /// <summary>
-    /// GridGenerator's grid is 17 cells a side; LevelManager's moveDistance puts its column 6 at
-    /// x 0, where the worm starts.
+    /// GridGenerator's grid is 17 cells a side; LevelManager's cutoutEndPosition puts its
+    /// column 6 at x 0, where the worm starts.
     /// </summary>
     private const int GridSize = 17, StartColumn = 6;
 

@@ -8,7 +8,7 @@ public class LevelManager : MonoBehaviour
     public float moveDuration = 5f;
     public GridGenerator gridGenerator;
     public Player player;
-    Vector3 moveDistance = new Vector3(-2.46f, -0.287f, -0.709f);
+    Vector3 cutoutEndPosition = new Vector3(-2.46f, -0.287f, -0.709f);
     public float waitforuntildrop = 1f;
     public float cutoutmovewaittime = 3f;
     private Vector3 cutoutSpawn;
@@ -59,13 +59,13 @@ public class LevelManager : MonoBehaviour
         while (elapsedTime < newMoveDuration)
         {
             float t = elapsedTime / newMoveDuration;
-            cutout.transform.localPosition = Vector3.Lerp(startPosition, moveDistance, t);
+            cutout.transform.localPosition = Vector3.Lerp(startPosition, cutoutEndPosition, t);
             elapsedTime += Time.deltaTime;
             yield return null;
         }
 
         // Snaps to the end because the lerp stops short of t = 1.
-        cutout.transform.localPosition = moveDistance;
+        cutout.transform.localPosition = cutoutEndPosition;
 
 
         yield return new WaitForSeconds(waitforuntildrop);
@@ -80,8 +80,8 @@ public class LevelManager : MonoBehaviour
         {
 
             float t = elapsedTime / 1f;
-            Vector3 moveDistance1 = new Vector3(0f, -8, 0f);
-            Vector3 endPosition = startPosition + moveDistance1;
+            Vector3 dropDistance = new Vector3(0f, -8, 0f);
+            Vector3 endPosition = startPosition + dropDistance;
 
             cutout.transform.localPosition = Vector3.Lerp(startPosition, endPosition, t);
             elapsedTime += Time.deltaTime;
