@@ -18,7 +18,7 @@ public class AspectRatioLocker : MonoBehaviour
     {
         // Runs every frame so a window resize is picked up; letterboxes or pillarboxes every
         // camera to the target aspect.
-        float windowAspect = (float)Screen.width / (float)Screen.height;
+        float windowAspect = (float)Screen.width / Screen.height;
         float scaleHeight = windowAspect / targetAspect;
 
         foreach (Camera cam in Camera.allCameras)
